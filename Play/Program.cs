@@ -116,7 +116,7 @@ public static class Program
         }
         text.AppendLine($"cursor: {Cursor.lockState}, visible {Cursor.visible}; time scale {Time.timeScale}");
         foreach (TMP_Text label in Object.FindObjectsOfType<TMP_Text>())
-            text.AppendLine($"text {label.name}: {label.text}");
+            text.AppendLine($"text {label.name}: {label.text}" + (label.color == Color.white ? "" : $" ({label.color})"));
         foreach (TMP_InputField field in Object.FindObjectsOfType<TMP_InputField>())
             text.AppendLine($"input {field.name}: {field.text}");
         foreach (UnityEngine.UI.Button button in Object.FindObjectsOfType<UnityEngine.UI.Button>())
