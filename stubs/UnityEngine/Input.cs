@@ -24,13 +24,12 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => InputState.IsHeld(Name(key));
         public static bool GetKeyDown(KeyCode key) => InputState.WasPressed(Name(key));
-        public static Vector2 mouseScrollDelta => new Vector2(0f, InputState.scroll);
+        public static Vector2 mouseScrollDelta => new Vector2(0f, InputState.s_scroll);
 
         public static float GetAxisRaw(string axisName) => axisName switch
         {
-            "Mouse X" => InputState.delta.x,
-            "Mouse Y" => InputState.delta.y,
-            "Mouse ScrollWheel" => InputState.scroll,
+            "Mouse X" => InputState.s_delta.x,
+            "Mouse Y" => InputState.s_delta.y,
             _ => throw new ArgumentException("Input Axis " + axisName + " is not setup."),
         };
     }
@@ -38,51 +37,39 @@ namespace UnityEngine
     // The one keyboard and mouse: the host queues events between frames; BeginFrame applies them.
     internal static class InputState
     {
-        struct Event { public int kind; public string key; public float x, y; }
-        static readonly Queue<Event> s_events = new Queue<Event>();
+        static readonly Queue<(int kind, string key, float x, float y)> s_events = new Queue<(int, string, float, float)>();
         static readonly HashSet<string> s_held = new HashSet<string>(), s_down = new HashSet<string>();
-        static readonly List<InputActionMap> s_enabledMaps = new List<InputActionMap>();
-        static readonly List<InputAction> s_checks = new List<InputAction>();
-        internal static InputActionRebindingExtensions.RebindingOperation rebinding;
-        internal static Vector2 delta;
-        internal static float scroll;
+        internal static readonly List<InputActionMap> s_enabledMaps = new List<InputActionMap>();
+        internal static readonly List<InputAction> s_checks = new List<InputAction>();
+        internal static InputActionRebindingExtensions.RebindingOperation s_rebinding;
+        internal static Vector2 s_delta;
+        internal static float s_scroll;
 
-        public static void Press(string key) => s_events.Enqueue(new Event { kind = 0, key = key });
-        public static void Release(string key) => s_events.Enqueue(new Event { kind = 1, key = key });
-        public static void MoveMouse(float dx, float dy) => s_events.Enqueue(new Event { kind = 2, x = dx, y = dy });
-        public static void Scroll(float dy) => s_events.Enqueue(new Event { kind = 3, y = dy });
+        public static void Press(string key) => s_events.Enqueue((0, key, 0f, 0f));
+        public static void Release(string key) => s_events.Enqueue((1, key, 0f, 0f));
+        public static void MoveMouse(float dx, float dy) => s_events.Enqueue((2, null, dx, dy));
+        public static void Scroll(float dy) => s_events.Enqueue((3, null, 0f, dy));
 
         internal static bool IsHeld(string key) => s_held.Contains(key.ToLowerInvariant());
         internal static bool WasPressed(string key) => s_down.Contains(key.ToLowerInvariant());
 
-        internal static void MapEnabled(InputActionMap map, bool on)
-        {
-            s_enabledMaps.Remove(map);
-            if (on) s_enabledMaps.Add(map);
-        }
-        internal static void CheckNextFrame(InputAction action, bool on)
-        {
-            s_checks.Remove(action);
-            if (on) s_checks.Add(action);
-        }
-
         public static void BeginFrame()
         {
-            InputAction[] checks = s_checks.ToArray();
+            InputAction[] due = s_checks.ToArray();
             s_checks.Clear();
-            foreach (InputAction a in checks) if (a.enabled) a.Evaluate();
+            foreach (InputAction a in due) if (a.enabled) a.Evaluate();
             while (s_events.Count > 0)
             {
-                Event e = s_events.Dequeue();
-                if (e.kind == 2) { delta = new Vector2(delta.x + e.x, delta.y + e.y); continue; }
-                if (e.kind == 3) { scroll += e.y; continue; }
+                var e = s_events.Dequeue();
+                if (e.kind == 2) { s_delta = new Vector2(s_delta.x + e.x, s_delta.y + e.y); continue; }
+                if (e.kind == 3) { s_scroll += e.y; continue; }
                 string key = e.key.ToLowerInvariant();
                 InputControl control = InputControlPath.Resolve((key is "leftbutton" or "rightbutton" ? "Mouse/" : "Keyboard/") + e.key);
                 if (e.kind == 0)
                 {
                     if (!s_held.Add(key)) continue;
                     s_down.Add(key);
-                    if (rebinding != null && rebinding.TryMatch(control)) continue;
+                    if (s_rebinding != null && s_rebinding.TryMatch(control)) continue;
                 }
                 else if (!s_held.Remove(key)) continue;
                 foreach (InputActionMap map in s_enabledMaps.ToArray())
@@ -94,8 +81,8 @@ namespace UnityEngine
         public static void EndFrame()
         {
             s_down.Clear();
-            delta = new Vector2(0f, 0f);
-            scroll = 0f;
+            s_delta = new Vector2(0f, 0f);
+            s_scroll = 0f;
         }
 
         public static void Reset()
@@ -105,7 +92,7 @@ namespace UnityEngine
             s_checks.Clear();
             s_events.Clear();
             s_held.Clear();
-            rebinding = null;
+            s_rebinding = null;
             EndFrame();
         }
     }

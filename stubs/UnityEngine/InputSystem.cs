@@ -6,7 +6,7 @@ using System.Text.Json;
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputActionType { Value, Button, PassThrough }
+    public enum InputActionType { Value, Button }
 
     public class InputControl
     {
@@ -57,7 +57,7 @@ namespace UnityEngine.InputSystem
         public Mouse()
         {
             name = "Mouse";
-            delta = new Vector2Control { name = "delta", device = this, m_read = () => InputState.delta };
+            delta = new Vector2Control { name = "delta", device = this, m_read = () => InputState.s_delta };
             leftButton = new ButtonControl { name = "leftButton", device = this };
             rightButton = new ButtonControl { name = "rightButton", device = this };
         }
@@ -73,15 +73,12 @@ namespace UnityEngine.InputSystem
     {
         [Flags] public enum HumanReadableStringOptions { None = 0, OmitDevice = 2 }
 
-        // "<Keyboard>/j" or "/Keyboard/j" -> ("Keyboard", "j").
+        // "<Keyboard>/j" -> ("Keyboard", "j").
         static bool Split(string path, out string device, out string control)
         {
-            device = control = null;
-            string p = path?.TrimStart('/');
-            int s = string.IsNullOrEmpty(p) ? -1 : p.IndexOf('/');
-            if (s < 0) return false;
-            device = p.Substring(0, s).Trim('<', '>');
-            control = p.Substring(s + 1);
+            string[] parts = (path ?? "").Split('/', 2);
+            device = parts[0].Trim('<', '>');
+            control = parts.Length > 1 ? parts[1] : "";
             return control.Length > 0;
         }
 
@@ -130,7 +127,7 @@ namespace UnityEngine.InputSystem
             asset.name = Str(doc.RootElement, "name");
             foreach (JsonElement m in Arr(doc.RootElement, "maps"))
             {
-                InputActionMap map = new InputActionMap(Str(m, "name")) { m_asset = asset };
+                InputActionMap map = new InputActionMap(Str(m, "name"));
                 foreach (JsonElement a in Arr(m, "actions"))
                 {
                     InputActionType type = Enum.TryParse(Str(a, "type"), out InputActionType t) ? t : InputActionType.Value;
@@ -162,10 +159,8 @@ namespace UnityEngine.InputSystem
     public class InputActionMap
     {
         internal readonly List<InputAction> m_actions = new List<InputAction>();
-        internal InputActionAsset m_asset;
 
-        public InputActionMap() { }
-        public InputActionMap(string name) { this.name = name; }
+        public InputActionMap(string name = null) { this.name = name; }
         public string name { get; private set; }
         public IReadOnlyList<InputAction> actions => m_actions;
         public bool enabled { get; private set; }
@@ -175,23 +170,15 @@ namespace UnityEngine.InputSystem
         {
             if (enabled) return;
             enabled = true;
-            InputState.MapEnabled(this, true);
-            foreach (InputAction a in m_actions)
-            {
-                a.Stop(false);
-                if (a.m_initialCheck) InputState.CheckNextFrame(a, true);
-            }
+            InputState.s_enabledMaps.Add(this);
+            foreach (InputAction a in m_actions) { a.Stop(false); if (a.m_initialCheck) InputState.s_checks.Add(a); }
         }
 
         public void Disable()
         {
             if (!enabled) return;
-            InputState.MapEnabled(this, false);
-            foreach (InputAction a in m_actions)
-            {
-                InputState.CheckNextFrame(a, false);
-                a.Stop(true);
-            }
+            InputState.s_enabledMaps.Remove(this);
+            foreach (InputAction a in m_actions) { InputState.s_checks.Remove(a); a.Stop(true); }
             enabled = false;
         }
 
@@ -217,8 +204,7 @@ namespace UnityEngine.InputSystem
         bool m_inProgress;
         object m_value;
 
-        public InputAction() { }
-        public InputAction(string name, InputActionType type = InputActionType.Value) { this.name = name; this.type = type; }
+        public InputAction(string name = null, InputActionType type = InputActionType.Value) { this.name = name; this.type = type; }
         public string name { get; private set; }
         public InputActionType type { get; private set; }
         public string expectedControlType { get; internal set; }
@@ -235,6 +221,9 @@ namespace UnityEngine.InputSystem
         static bool Held(InputBinding b) => InputControlPath.Resolve(b.effectivePath) is ButtonControl c && c.isPressed;
         internal bool IsBoundTo(InputControl control) => m_bindings.Exists(b => !b.isComposite && InputControlPath.Resolve(b.effectivePath) == control);
 
+        float Part(int i, string name) =>
+            m_bindings.Skip(i + 1).TakeWhile(b => b.isPartOfComposite).Any(b => b.name.Equals(name, StringComparison.OrdinalIgnoreCase) && Held(b)) ? 1f : 0f;
+
         // A button is 1 or 0; a 2D vector composite is (right - left, up - down), normalized.
         object Compute()
         {
@@ -242,18 +231,7 @@ namespace UnityEngine.InputSystem
             Vector2 best = new Vector2(0f, 0f);
             for (int i = 0; i < m_bindings.Count; i++)
             {
-                if (!m_bindings[i].isComposite) continue;
-                float up = 0f, down = 0f, left = 0f, right = 0f;
-                for (int j = i + 1; j < m_bindings.Count && m_bindings[j].isPartOfComposite; j++)
-                    if (Held(m_bindings[j]))
-                        switch (m_bindings[j].name.ToLowerInvariant())
-                        {
-                            case "up": up = 1f; break;
-                            case "down": down = 1f; break;
-                            case "left": left = 1f; break;
-                            case "right": right = 1f; break;
-                        }
-                Vector2 v = new Vector2(right - left, up - down);
+                Vector2 v = m_bindings[i].isComposite ? new Vector2(Part(i, "right") - Part(i, "left"), Part(i, "up") - Part(i, "down")) : best;
                 if (v.sqrMagnitude > best.sqrMagnitude) best = v.normalized;
             }
             return best;
@@ -323,8 +301,8 @@ namespace UnityEngine.InputSystem
             public RebindingOperation WithControlsExcluding(string path) { m_excluded.Add(path); return this; }
             public RebindingOperation OnMatchWaitForAnother(float seconds) => this;
             public RebindingOperation OnComplete(Action<RebindingOperation> callback) { m_onComplete = callback; return this; }
-            public RebindingOperation Start() { InputState.rebinding = this; return this; }
-            public void Dispose() { if (InputState.rebinding == this) InputState.rebinding = null; }
+            public RebindingOperation Start() { InputState.s_rebinding = this; return this; }
+            public void Dispose() { if (InputState.s_rebinding == this) InputState.s_rebinding = null; }
 
             internal bool TryMatch(InputControl control)
             {
@@ -337,7 +315,7 @@ namespace UnityEngine.InputSystem
                     b.overridePath = "<" + control.device.name + ">/" + control.name;
                     bindings[i] = b;
                 }
-                InputState.rebinding = null;
+                InputState.s_rebinding = null;
                 try { m_onComplete?.Invoke(this); }
                 catch (Exception e) { Debug.LogException(e); }
                 return true;
@@ -356,7 +334,7 @@ namespace UnityEngine.InputSystem
         public void SwitchCurrentActionMap(string mapName)
         {
             InputActionMap map = actions ? actions.FindActionMap(mapName) : null;
-            if (map == null) { Debug.LogError("Cannot find action map '" + mapName + "' in actions '" + actions + "'"); return; }
+            if (map == null) { Debug.LogError("Cannot find action map '" + mapName + "'"); return; }
             m_current?.Disable();
             m_current = map;
             if (isActiveAndEnabled) map.Enable();
