@@ -19,6 +19,7 @@ public static partial class Scenes
 
     public static void Register()
     {
+        MakeAssets();
         Host.RegisterScene("MenuScene", BuildMenu);
         Host.RegisterScene("Level_1", () => BuildLevel(LeaderBoard.LeaderBoardKey.lb_level_1, GameManager.E_LevelType.Level));
         Host.RegisterScene("Level_2", () => BuildLevel(LeaderBoard.LeaderBoardKey.lb_level_2, GameManager.E_LevelType.Tutorial));
