@@ -232,7 +232,7 @@ public class GameManager : MonoBehaviour
     
     public void OnPreviousStageButton()
     {
-        onPlayNextStage?.Invoke(myScene.buildIndex - 1);
+        onPreviousStage?.Invoke(myScene.buildIndex - 1);
     }
 
     private void OnPlayNextStageDelegate(int _levelToPlay)
