@@ -301,7 +301,7 @@ public class LeaderBoard : MonoBehaviour
     public void SetDatasTopUsersOnUi()
     {
         List<float> times = new List<float>();
-        times = m_bestTimes;
+        times.AddRange(m_bestTimes);
 
         for (int i = 0; i < m_bestUsernames.Count; i++)
         {
