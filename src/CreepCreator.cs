@@ -39,8 +39,8 @@ public class CreepCreator : MonoBehaviour
 
             if (newChildObj.TryGetComponent<ConfigurableJoint>(out ConfigurableJoint joint))
             {
-                // Each link's pose is stored when the next link joins it. The first link and the
-                // last spawned link are never stored, so a reset does not move them.
+                // Each link's pose is stored when the next link joins it, and the last one's after the
+                // loop. The first link is never stored, so a reset does not move it.
                 if (m_lastCreep != null)
                 {
                     Rigidbody rb = m_lastCreep.GetComponent<Rigidbody>();
@@ -62,6 +62,11 @@ public class CreepCreator : MonoBehaviour
 
             m_lastCreep = newChildObj;
         }
+
+        Rigidbody lastRb = m_lastCreep.GetComponent<Rigidbody>();
+        l_rbCreeps.Add(lastRb);
+        l_rotCreeps.Add(lastRb.transform.rotation);
+        l_posCreeps.Add(lastRb.transform.position);
     }
 
     private void OnEnable()
