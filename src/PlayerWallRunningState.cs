@@ -107,6 +107,7 @@ public class PlayerWallRunningState : PlayerBaseState
         // Must come first: the wall flags and hit normals used below are filled by this frame's
         // raycasts.
         CheckWalls(playerTransform); // on catch les information des murs du gauche et a droite du joueur dans les variables locales du state
+        if (playerManager.m_playerCurrentState != this) { return; } // the wall has ended: ExitWallRun handed over
 
         // Crossing the wall normal with up gives a horizontal vector along the wall. When both
         // sides hit, the right wall wins. The sign depends on the side, so the check below keeps
