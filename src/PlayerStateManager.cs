@@ -351,6 +351,7 @@ public class PlayerStateManager : MonoBehaviour
             }
 
             m_canGetCreep = false;
+            m_timerToGetCreep = 0;
 
             SwitchState(pLayerCreepState);
         }
