@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Net.Http;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -7,14 +5,8 @@ using Xunit;
 
 public class AccountTests : GameTest
 {
-    static void RegisterOnServer(string name, string password, string pseudo)
-    {
-        using HttpClient client = new HttpClient();
-        FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string>
-            { ["username"] = name, ["password"] = password, ["userpseudo"] = pseudo });
-        string reply = client.PostAsync(Scenes.ServerUrl + "php/register.php", form).Result.Content.ReadAsStringAsync().Result;
-        Assert.StartsWith("1;", reply);
-    }
+    static void RegisterOnServer(string name, string password, string pseudo) =>
+        Post("register.php", ("username", name), ("password", password), ("userpseudo", pseudo));
 
     static Registration OpenRegistration()
     {

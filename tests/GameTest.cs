@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net.Http;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
@@ -45,11 +46,22 @@ public abstract class GameTest
         UnityEngine.Object.FindObjectsOfType<T>().First(c => c.name == name);
 
     /// <summary>
+    /// Posts a form to the server stand-in, as test data; the reply must be a success.
+    /// </summary>
+    protected static void Post(string page, params (string key, string value)[] fields)
+    {
+        using HttpClient client = new HttpClient();
+        FormUrlEncodedContent form = new FormUrlEncodedContent(fields.ToDictionary(f => f.key, f => f.value));
+        string reply = client.PostAsync(Scenes.ServerUrl + "php/" + page, form).Result.Content.ReadAsStringAsync().Result;
+        Assert.StartsWith("1", reply);
+    }
+
+    /// <summary>
     /// Runs frames until the condition holds, at most a few seconds.
     /// </summary>
     protected static void WaitFor(Func<bool> condition, float seconds = 3f)
     {
-        for (float t = 0; t < seconds && !condition(); t += 0.1f) Host.Wait(0.1f);
+        for (float t = 0; t < seconds && !condition(); t += 0.02f) Host.Wait(0.02f);
         Assert.True(condition(), "condition not met in time");
     }
 

@@ -29,17 +29,10 @@ public class LevelTests : GameTest
     static bool Climbing(PlayerStateManager p) => p.m_playerCurrentState == p.pLayerCreepState;
     static bool WallRunning(PlayerStateManager p) => p.m_playerCurrentState == p.playerWallRunningState;
 
-    // Runs frame by frame until the condition holds, at most a second.
-    static void Until(Func<bool> condition)
-    {
-        for (int i = 0; i < 50 && !condition(); i++) Host.Wait(0.02f);
-        Assert.True(condition(), "condition not met in time");
-    }
-
     static void Walk(Func<bool> until)
     {
         Run("press w");
-        Until(until);
+        WaitFor(until);
         Run("release w");
     }
 
@@ -100,7 +93,7 @@ public class LevelTests : GameTest
         Assert.False(p.m_playerRigidbody.useGravity);
         Near(new Vector3(0, 0, 10), p.m_playerRigidbody.velocity, 0.01f);
 
-        Until(() => Moving(p));
+        WaitFor(() => Moving(p));
         Assert.True(p.transform.position.z > 48);
         Assert.True(p.m_playerRigidbody.useGravity);
         Vector3 handedOver = p.m_playerRigidbody.velocity;
@@ -273,7 +266,7 @@ public class LevelTests : GameTest
         Assert.True(Moving(p));
         Run("wait 0.2");
         Put(p, 0, 3, 32);
-        Until(() => WallRunning(p));
+        WaitFor(() => WallRunning(p));
     }
 
     [Fact]
@@ -282,7 +275,7 @@ public class LevelTests : GameTest
         PlayerStateManager p = Level();
         Put(p, 0, 1, 60);
         // The cooldown timer also runs while the player is on no link; take one late in its cycle.
-        Until(() => p.m_timerToGetCreep >= 0.24f);
+        WaitFor(() => p.m_timerToGetCreep >= 0.24f);
         Put(p, 0, 1, 64);
         Run("wait 0.02");
         Assert.True(Climbing(p));

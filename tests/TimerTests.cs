@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -14,14 +13,6 @@ public class TimerTests : GameTest
     static string TimerText => Find<TextMeshProUGUI>("Timer").text;
     static Transform PlayerAt => UnityEngine.Object.FindObjectOfType<PlayerStateManager>().transform;
     static PlayerRecreation Ghost => UnityEngine.Object.FindObjectOfType<PlayerRecreation>();
-
-    static void Post(string page, params (string key, string value)[] fields)
-    {
-        using HttpClient client = new HttpClient();
-        FormUrlEncodedContent form = new FormUrlEncodedContent(fields.ToDictionary(f => f.key, f => f.value));
-        string reply = client.PostAsync(Scenes.ServerUrl + "php/" + page, form).Result.Content.ReadAsStringAsync().Result;
-        Assert.StartsWith("1", reply);
-    }
 
     static void Seed(string pseudo, string time) =>
         Post("SetLeaderboard.php", ("leaderboard_key", "lb_level_1"), ("player_time", time), ("player_pseudo", pseudo));
@@ -55,9 +46,8 @@ public class TimerTests : GameTest
         WaitFor(() => Active == "Hub");
         PlayerAt.position = new Vector3(0, 1, 5.2f);
         WaitFor(() => Active == "Level_1");
-        Assert.Equal("", Ui.m_NoLeaderboardsAvailable.text);
-
         Run("wait 0.3");
+        Assert.Equal("", Ui.m_NoLeaderboardsAvailable.text);
         Assert.Equal("0s", TimerText);
         RunToFinish(0.4f);
         float sent = Board.m_valueToDatabase;
