@@ -109,7 +109,6 @@ namespace UnityEngine
         public Rigidbody connectedBody { get; set; }
         public JointDrive xDrive { get; set; } = new JointDrive { maximumForce = float.MaxValue };
         public JointDrive yDrive { get; set; } = new JointDrive { maximumForce = float.MaxValue };
-        public JointDrive zDrive { get; set; } = new JointDrive { maximumForce = float.MaxValue };
         public ConfigurableJointMotion xMotion { get; set; } = ConfigurableJointMotion.Free;
         public ConfigurableJointMotion yMotion { get; set; } = ConfigurableJointMotion.Free;
         public ConfigurableJointMotion zMotion { get; set; } = ConfigurableJointMotion.Free;

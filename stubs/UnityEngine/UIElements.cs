@@ -38,7 +38,6 @@ namespace UnityEngine.UIElements
         public string name { get; set; } = "";
         public IStyle style => m_style;
         public VisualElement parent { get; private set; }
-        public IEnumerable<VisualElement> Children() => m_children.ToArray();
 
         public void Add(VisualElement child)
         {
