@@ -45,12 +45,11 @@ namespace UnityEngine
                 if (!go || !go.activeInHierarchy || go.m_dormant) continue;
                 if (go is T asT) found.Add(asT);
                 foreach (Component c in go.m_components)
-                    if (c is T t && (!(c is Behaviour b) || b.enabled)) found.Add(t);
+                    if (c is T t) found.Add(t);
             }
             return found.ToArray();
         }
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null, false, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false, null);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
@@ -61,7 +60,6 @@ namespace UnityEngine
 
         static T Instantiate<T>(T original, Transform parent, bool worldStays, Action<GameObject> place) where T : Object
         {
-            if (original is ScriptableObject so) return (T)(Object)so.Copy();
             GameObject source = original as GameObject ?? ((Component)(Object)original).gameObject;
             Dictionary<object, object> map = new Dictionary<object, object>();
             GameObject clone = CloneTree(source, map);
@@ -106,14 +104,6 @@ namespace UnityEngine
             T so = (T)Activator.CreateInstance(typeof(T));
             SerializedFields.ApplyDefaults(so);
             return so;
-        }
-
-        internal ScriptableObject Copy()
-        {
-            ScriptableObject copy = (ScriptableObject)Activator.CreateInstance(GetType());
-            SerializedFields.CopyFields(this, copy, new Dictionary<object, object>());
-            copy.name = name + "(Clone)";
-            return copy;
         }
     }
 
@@ -248,24 +238,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        bool m_enabled = true;
-
-        public bool enabled
-        {
-            get => m_enabled;
-            set
-            {
-                if (m_enabled == value) return;
-                m_enabled = value;
-                if (this is MonoBehaviour mb && m_gameObject != null && m_gameObject.IsLive && m_gameObject.activeInHierarchy)
-                {
-                    if (value) mb.Activate();
-                    else mb.Deactivate();
-                }
-            }
-        }
-
-        public bool isActiveAndEnabled => m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy && !m_destroyed;
+        public bool isActiveAndEnabled => m_gameObject != null && m_gameObject.activeInHierarchy && !m_destroyed;
     }
 
     public class MonoBehaviour : Behaviour
@@ -273,7 +246,6 @@ namespace UnityEngine
         internal bool m_awoken, m_onEnableSent, m_started;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopAllCoroutines() => Engine.s_coroutines.RemoveAll(c => c.m_owner == this);
 
         internal void Activate()
         {
@@ -282,7 +254,7 @@ namespace UnityEngine
                 m_awoken = true;
                 Messages.Send(this, "Awake");
             }
-            if (enabled && !m_onEnableSent && !m_destroyed && gameObject.activeInHierarchy)
+            if (!m_onEnableSent && !m_destroyed && gameObject.activeInHierarchy)
             {
                 m_onEnableSent = true;
                 Messages.Send(this, "OnEnable");

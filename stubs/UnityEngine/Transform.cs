@@ -12,11 +12,7 @@ namespace UnityEngine
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Transform parent
-        {
-            get => m_parent;
-            set => SetParent(value);
-        }
+        public Transform parent => m_parent;
 
         public int childCount => m_children.Count;
         public Transform GetChild(int index) => m_children[index];
@@ -58,8 +54,6 @@ namespace UnityEngine
         public Vector3 up => rotation * Vector3.up;
 
         public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
-
-        public void SetParent(Transform newParent) => SetParent(newParent, true);
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
