@@ -68,7 +68,6 @@ namespace UnityEngine
     internal static class Engine
     {
         internal static readonly List<GameObject> s_objects = new List<GameObject>();
-        internal static readonly List<Object> s_toDestroy = new List<Object>();
         internal static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
         internal static readonly List<(string name, Action build)> s_builders = new List<(string, Action)>();
         internal static readonly List<SceneData> s_loaded = new List<SceneData>();
@@ -108,9 +107,7 @@ namespace UnityEngine
             Each("Update");
             RunCoroutines();
             InputState.EndFrame();
-            ProcessDestroys();
             ProcessRequests();
-            ProcessDestroys();
         }
 
         internal static List<MonoBehaviour> Behaviours() =>
@@ -185,39 +182,20 @@ namespace UnityEngine
 
         #endregion
 
-        #region Destroy and scenes
+        #region Scenes
 
-        static void ProcessDestroys()
+        static void Destroy(GameObject go)
         {
-            while (s_toDestroy.Count > 0)
+            if (go.activeInHierarchy) go.DeactivateTree();
+            foreach (Transform child in go.transform.m_children.ToList()) Destroy(child.gameObject);
+            foreach (Component c in go.m_components)
             {
-                List<Object> batch = s_toDestroy.ToList();
-                s_toDestroy.Clear();
-                foreach (Object o in batch) DestroyNow(o);
+                if (c is MonoBehaviour mb && mb.m_awoken && go.IsLive) Messages.Send(mb, "OnDestroy");
+                c.m_destroyed = true;
             }
-        }
-
-        internal static void DestroyNow(Object o)
-        {
-            if (o.m_destroyed) return;
-            if (o is GameObject go)
-            {
-                if (go.activeInHierarchy) go.DeactivateTree();
-                foreach (Transform child in go.transform.m_children.ToList()) DestroyNow(child.gameObject);
-                foreach (Component c in go.m_components.ToList()) DestroyNow(c);
-                go.m_destroyed = true;
-                go.transform.parent?.m_children.Remove(go.transform);
-                s_objects.Remove(go);
-                return;
-            }
-            if (o is MonoBehaviour mb)
-            {
-                mb.Deactivate();
-                if (mb.m_awoken && mb.gameObject.IsLive) Messages.Send(mb, "OnDestroy");
-                s_coroutines.RemoveAll(c => c.m_owner == mb);
-            }
-            o.m_destroyed = true;
-            if (o is Component comp && !(o is Transform)) comp.gameObject.m_components.Remove(comp);
+            go.m_destroyed = true;
+            go.transform.parent?.m_children.Remove(go.transform);
+            s_objects.Remove(go);
         }
 
         internal static AsyncOperation Request(int index, string name, LoadSceneMode mode, SceneData unload = null)
@@ -271,7 +249,7 @@ namespace UnityEngine
         static void Unload(SceneData data)
         {
             if (!data.m_loaded) return;
-            foreach (GameObject go in s_objects.Where(g => g.m_scene == data && g.transform.parent == null).ToList()) DestroyNow(go);
+            foreach (GameObject go in s_objects.Where(g => g.m_scene == data && g.transform.parent == null).ToList()) Destroy(go);
             data.m_loaded = false;
             s_loaded.Remove(data);
             if (s_activeScene == data) s_activeScene = s_loaded.FirstOrDefault();
@@ -280,9 +258,8 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            foreach (GameObject go in s_objects.Where(g => g.transform.parent == null).ToList()) DestroyNow(go);
+            foreach (GameObject go in s_objects.Where(g => g.transform.parent == null).ToList()) Destroy(go);
             s_objects.Clear();
-            s_toDestroy.Clear();
             s_coroutines.Clear();
             s_builders.Clear();
             s_loaded.Clear();

@@ -23,11 +23,6 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name + " (" + GetType().Name + ")";
 
-        public static void Destroy(Object obj)
-        {
-            if (obj) Engine.s_toDestroy.Add(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
