@@ -123,41 +123,25 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            Coroutine c = new Coroutine { m_owner = owner, m_startFrame = Time.frameCount };
-            c.m_stack.Push(routine);
+            Coroutine c = new Coroutine { m_owner = owner, m_routine = routine, m_startFrame = Time.frameCount };
             if (Step(c)) s_coroutines.Add(c);
             return c;
         }
 
         static bool Step(Coroutine c)
         {
-            while (true)
+            try
             {
-                IEnumerator top = c.m_stack.Peek();
-                bool moved;
-                try { moved = top.MoveNext(); }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                    moved = false;
-                    c.m_stack.Clear();
-                }
-                if (!moved)
-                {
-                    if (c.m_stack.Count > 0) c.m_stack.Pop();
-                    if (c.m_stack.Count > 0) continue;
-                    c.m_done = true;
-                    return false;
-                }
-                if (top.Current is IEnumerator nested)
-                {
-                    c.m_stack.Push(nested);
-                    continue;
-                }
-                c.m_wait = top.Current;
-                if (c.m_wait is WaitForSeconds w) c.m_resumeAt = Time.time + w.m_seconds;
-                return true;
+                if (!c.m_routine.MoveNext()) return false;
             }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                return false;
+            }
+            c.m_wait = c.m_routine.Current;
+            if (c.m_wait is WaitForSeconds w) c.m_resumeAt = Time.time + w.m_seconds;
+            return true;
         }
 
         static bool Ready(Coroutine c)
@@ -166,7 +150,6 @@ namespace UnityEngine
             {
                 case WaitForSeconds _: return Time.time >= c.m_resumeAt - 1e-4f;
                 case AsyncOperation op: return op.isDone;
-                case Coroutine other: return other.m_done;
                 default: return c.m_startFrame < Time.frameCount;
             }
         }
@@ -296,7 +279,6 @@ namespace UnityEngine.SceneManagement
         public string path => m_data == null ? "" : "Assets/Scenes/" + m_data.m_name + ".unity";
         public int buildIndex => m_data?.m_buildIndex ?? -1;
         public bool isLoaded => m_data != null && m_data.m_loaded;
-        public bool IsValid() => m_data != null;
 
         public static bool operator ==(Scene a, Scene b) => a.m_data == b.m_data;
         public static bool operator !=(Scene a, Scene b) => a.m_data != b.m_data;
@@ -322,7 +304,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Engine.Request(-1, sceneName, mode);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Engine.Request(sceneBuildIndex, null, mode);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Engine.Request(-1, sceneName, mode);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Engine.Request(sceneBuildIndex, null, mode);
         public static AsyncOperation UnloadSceneAsync(Scene scene) => Engine.Request(-1, scene.name, LoadSceneMode.Additive, scene.m_data);

@@ -9,7 +9,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Host.Print(message?.ToString());
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Host.Print("Warning: " + message);
         public static void LogError(object message) => Host.Print("Error: " + message);
         public static void LogError(object message, Object context) => LogError(message);
@@ -32,7 +31,6 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width => 1920;
         public static int height => 1080;
     }
 

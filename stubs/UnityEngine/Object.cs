@@ -267,10 +267,9 @@ namespace UnityEngine
     public class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_owner;
-        internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
+        internal IEnumerator m_routine;
         internal object m_wait;
         internal float m_resumeAt;
-        internal bool m_done;
         internal int m_startFrame;
     }
 
