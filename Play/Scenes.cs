@@ -244,7 +244,7 @@ public static class Scenes
         player.m_groundLayers = 1 << GroundLayer;
         player.m_wallLayerMask = 1 << WallLayer;
         player.m_wallRunSpeed = 10;
-        player.m_reverseWallRunSpeed = 8;
+        player.m_reverseWallRunSpeed = 1;
         player.m_wallNormalMultiplier = player.m_forwardForceMultiplier = player.m_upForceMultiplier = 2;
         player.m_creepJumpForce = 8;
     }
