@@ -98,8 +98,9 @@ public class LevelTests : GameTest
         Assert.True(p.m_playerRigidbody.useGravity);
         Vector3 handedOver = p.m_playerRigidbody.velocity;
 
-        Put(p, 0, 1, 30);
+        Put(p, 0, 1, 20);
         WaitFor(() => Sub(p) == State.grounded);
+        Put(p, 0, 1, 30);
         Run("tap space");
         Assert.True(WallRunning(p));
         Run("tap space");
