@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
-using System.Net.Http;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using UnityEngine;
 using UnityEngine.SceneManagement;
