@@ -176,6 +176,7 @@ public class UIController : MonoBehaviour
 
     private void M_menuDoc_clicked()
     {
+        GameManager.m_isInGameSettings = false;
         // Next Scene is called
         SceneManager.LoadSceneAsync(GameManager.Instance.m_menuScene);
         // Time reinitialized (if times stops - Dual Levels for exemple)

@@ -54,6 +54,10 @@ public class PauseTests : GameTest
         Run("wait 0.06", "tap escape", "wait 0.04", "click B_Menu", "wait 0.1");
         Assert.Equal("MenuScene", Active);
         Assert.Equal(1f, Time.timeScale);
+
+        Load("Level_1");
+        Run("wait 0.06", "tap escape", "wait 0.04");
+        AssertPaused(true);
     }
 
     [Fact]
