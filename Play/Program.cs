@@ -123,6 +123,13 @@ public static class Program
             text.AppendLine($"button {button.name}: interactable {button.interactable}");
         foreach (Toggle toggle in Object.FindObjectsOfType<Toggle>())
             text.AppendLine($"toggle {toggle.name}: on {toggle.isOn}");
+        BezierFollow ghost = Object.FindObjectOfType<BezierFollow>();
+        PlayerRecreation recreation = Object.FindObjectOfType<PlayerRecreation>();
+        if (ghost != null && recreation != null)
+            text.AppendLine($"ghost: Ghost {ghost.transform.position} Phantom {recreation.m_playerPhantom.transform.position}");
+        foreach (Component rig in Object.FindObjectsOfType<CameraController>().Concat<Component>(Object.FindObjectsOfType<LookWithMouse>())
+            .Concat(Object.FindObjectsOfType<CameraPosition>()))
+            text.AppendLine($"camera {rig.name}: position {rig.transform.position} rotation {rig.transform.rotation.eulerAngles}");
         return text.ToString();
     }
 }
