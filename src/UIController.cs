@@ -111,20 +111,20 @@ public class UIController : MonoBehaviour
         // The button Esc enable the UIDocument
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-            // Escape toggles the menu root. Showing it hides the cursor and confines it to the
-            // window; hiding it shows the cursor and releases it.
+            // Escape toggles the menu root. Showing it shows the cursor and releases it; hiding it
+            // hides the cursor and locks it.
             if (m_root.style.display == DisplayStyle.None)
             {
                 m_root.style.display = DisplayStyle.Flex;
-                Cursor.visible = false;
-                Cursor.lockState = CursorLockMode.Confined;
+                Cursor.visible = true;
+                Cursor.lockState = CursorLockMode.None;
             }
 
             else
             { 
                 m_root.style.display = DisplayStyle.None;
-                Cursor.visible = true;
-                Cursor.lockState = CursorLockMode.None;
+                Cursor.visible = false;
+                Cursor.lockState = CursorLockMode.Locked;
             }
         }
     }
@@ -164,7 +164,7 @@ public class UIController : MonoBehaviour
         GameManager.m_isInGameSettings = false;
         // Every class is called inside of the settings.
         GameManager.onGameResume?.Invoke();
-        m_root.style.display = DisplayStyle.Flex;
+        m_root.style.display = DisplayStyle.None;
     }
     private void M_hubDoc_clicked()
     {

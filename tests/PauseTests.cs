@@ -22,16 +22,17 @@ public class PauseTests : GameTest
         Run("wait 0.06", "tap escape", "wait 0.04");
         AssertPaused(true);
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
-        Assert.False(Root.style.display == DisplayStyle.Flex);
+        Assert.True(Root.style.display == DisplayStyle.Flex);
 
         Run("tap escape", "wait 0.04");
         AssertPaused(false);
-        Assert.True(Root.style.display == DisplayStyle.Flex);
+        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+        Assert.True(Root.style.display == DisplayStyle.None);
 
         Run("tap escape", "wait 0.04", "click B_Back", "wait 0.04");
         AssertPaused(false);
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
-        Assert.True(Root.style.display == DisplayStyle.Flex);
+        Assert.True(Root.style.display == DisplayStyle.None);
 
         Run("tap escape", "wait 0.04", "click B_SetBindings", "wait 0.04");
         Assert.True(UIController.Instance.m_canvasBindings.activeSelf);
