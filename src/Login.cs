@@ -10,7 +10,7 @@ public class Login : MonoBehaviour
 {
     #region LOGIN
     [Header(" --- Php Login Url --- ")]
-    public string url = "http://games.example/php/login.php";
+    public string url = "https://games.example/php/login.php";
     #endregion
 
     #region INPUTS VARIABLES METHODS
@@ -110,6 +110,8 @@ public class Login : MonoBehaviour
             if (www.result != UnityWebRequest.Result.Success)
             {
                 Debug.Log(www.error);
+                infoText.text = www.error;
+                infoText.color = Color.red;
             }
             else
             {

@@ -143,10 +143,12 @@ public class Registration : MonoBehaviour
         using (UnityWebRequest www = UnityWebRequest.Post(url, form))
         {
             yield return www.SendWebRequest();
-            // A network or HTTP failure is only logged; the player gets no message in infoText.
+            // A network or HTTP failure is logged and shown in infoText.
             if (www.result != UnityWebRequest.Result.Success)
             {
                 Debug.Log(www.error);
+                infoText.text = www.error;
+                infoText.color = Color.red;
             }
             else
             {
@@ -160,7 +162,7 @@ public class Registration : MonoBehaviour
                 // The reply is expected as "code;message", e.g. "1;Account created" splits into
                 // ["1", "Account created"].
                 Debug.Log(infoString[0]);
-                Debug.Log(infoString[1]);
+                if (infoString.Length > 1) Debug.Log(infoString[1]);
                 // "1" means the account was created; the message is set, then the menu scene
                 // replaces this one.
                 if (infoString[0] == "1")

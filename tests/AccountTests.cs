@@ -122,13 +122,14 @@ public class ServerDownTests : GameTest
     public ServerDownTests() : base("http://127.0.0.1:9/") { }
 
     [Fact]
-    public void LoginWithNoServerLogsTheErrorAndStays()
+    public void LoginWithNoServerShowsTheErrorAndStays()
     {
         Login login = Object.FindObjectOfType<Login>();
         Run("type Name runner", "type Password secret1", "click Login");
         WaitFor(() => Host.Log.Exists(line => line.Contains("refused")));
 
-        Assert.Equal("", login.infoText.text);
+        Assert.Contains("refused", login.infoText.text);
+        Assert.Equal(Color.red, login.infoText.color);
         Assert.Equal("MenuScene", Active);
     }
 }
