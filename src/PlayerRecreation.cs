@@ -46,6 +46,8 @@ public class PlayerRecreation : MonoBehaviour
         GameManager.onGamePause += GameManager_onGamePause;
         GameManager.onGameResume += GameManager_onGameResume;
         onBestScore += OnBestScoreCalled;
+        // Start launches the sampling loop; after OnDisable ended it, enabling starts it again.
+        if (!m_isPlaying) StartCoroutine(SetPhantomMovementRoutine(m_echatillonageTime));
     }
 
     private void OnDisable()
@@ -111,8 +113,9 @@ public class PlayerRecreation : MonoBehaviour
     private void ResetTimer()
     {
         m_canTakePosition = false;
-        // Needs at least one stored position. Recording stays off until the player moves again.
-        m_playerPhantom.transform.position = m_bestPlayerPhantom.l_positions[0];
+        // An empty stored run leaves the ghost where it is. Recording stays off until the player
+        // moves again.
+        if (m_bestPlayerPhantom.l_positions.Count > 0) m_playerPhantom.transform.position = m_bestPlayerPhantom.l_positions[0];
         l_currentPositions = new List<Vector3>();
         m_positionIndex = 0;
     }

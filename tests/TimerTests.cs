@@ -172,6 +172,21 @@ public class TimerTests : GameTest
     }
 
     [Fact]
+    public void ResetAfterSavingAnEmptyRunLeavesTheGhostAndClearsTheRecording()
+    {
+        LoadLevel("Level_1");
+        PlayerRecreation ghost = Ghost;
+        Run("tap r", "tap k", "press w", "wait 0.4", "release w");
+        Assert.Empty(ghost.m_bestPlayerPhantom.l_positions);
+        Assert.NotEmpty(ghost.l_currentPositions);
+        Vector3 phantom = ghost.m_playerPhantom.transform.position;
+        Run("tap r");
+        Assert.Empty(ghost.l_currentPositions);
+        Assert.Equal(phantom, ghost.m_playerPhantom.transform.position);
+        Assert.DoesNotContain(Host.Log, line => line.StartsWith("Exception"));
+    }
+
+    [Fact]
     public void PauseStopsTheGhostSampling()
     {
         LoadLevel("Level_1");
