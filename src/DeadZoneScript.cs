@@ -5,9 +5,8 @@ public class DeadZoneScript : MonoBehaviour
     [SerializeField] private LayerMask targetMask;
     private void OnTriggerEnter(Collider other)
     {
-        // This matches only when targetMask holds exactly the collider's single layer. A mask with
-        // two layers never matches.
-        if (1 << other.gameObject.layer == targetMask.value)
+        // Matches when targetMask holds the collider's layer.
+        if (((1 << other.gameObject.layer) & targetMask.value) != 0)
         {
             if (other.TryGetComponent(out PlayerStateManager playerManager))
             {

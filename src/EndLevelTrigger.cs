@@ -46,9 +46,9 @@ public class EndLevelTrigger : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        // Same single-layer mask rule. Completion fires once and is re-armed only by a timer
-        // reset.
-        if ((1 << other.gameObject.layer) == targetMask && !m_levelHasBeenCompleted && m_canTrigger )
+        // Matches when the mask holds the collider's layer. Completion fires once and is re-armed
+        // only by a timer reset.
+        if (((1 << other.gameObject.layer) & targetMask) != 0 && !m_levelHasBeenCompleted && m_canTrigger )
         {
             m_levelHasBeenCompleted = true;
             m_canTrigger = false;

@@ -7,9 +7,8 @@ public class Pad : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        // Exact equality with one layer bit means the mask must hold exactly one layer; masks with
-        // several layers never match.
-        if ((1 << other.gameObject.layer) == m_targetLayer)
+        // Matches when the mask holds the collider's layer.
+        if (((1 << other.gameObject.layer) & m_targetLayer) != 0)
         {
             if (other.TryGetComponent<PlayerStateManager>(out PlayerStateManager player))
             {

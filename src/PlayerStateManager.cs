@@ -240,7 +240,7 @@ public class PlayerStateManager : MonoBehaviour
     void GameManager_OnPlayerDeath()
     {
         // Teleports to the current spawn and clears velocity so the fall does not carry over.
-        transform.position = m_currentSpawnPoint.position;
+        transform.position = m_currentSpawnPoint != null ? m_currentSpawnPoint.position : Vector3.up * 2;
         m_playerRigidbody.velocity = Vector3.zero;
     }
 
@@ -334,8 +334,6 @@ public class PlayerStateManager : MonoBehaviour
         if (other.gameObject.TryGetComponent<CreepTrigger>(out _creepTrigger)
             && (m_lastCreep == null) && m_lastCreepJumped != _creepTrigger.m_parent)
         {
-            m_lastCreep = _creepTrigger;
-
             if (_creepTrigger.gameObject.TryGetComponent<Rigidbody>(out Rigidbody _rb))
             {
                 m_creepJoint.connectedBody = _rb;
@@ -350,6 +348,7 @@ public class PlayerStateManager : MonoBehaviour
                 return;
             }
 
+            m_lastCreep = _creepTrigger;
             m_canGetCreep = false;
             m_timerToGetCreep = 0;
 
@@ -443,8 +442,8 @@ public class PlayerStateManager : MonoBehaviour
 
         // Without a spawn point the player is placed 2 units above the world origin.
         transform.position = m_currentSpawnPoint != null ? m_currentSpawnPoint.position : Vector3.up * 2;
-        // Requires a SingletonSceneManager in the scene, even when a spawn point is set.
-        Quaternion origineQua = SingletonSceneManager.Instance.m_playerStartPosition.rotation;
+        // The level's start rotation, or none without a SingletonSceneManager.
+        Quaternion origineQua = SingletonSceneManager.Instance != null ? SingletonSceneManager.Instance.m_playerStartPosition.rotation : Quaternion.identity;
         m_firstInput = false;
         SwitchState(playerMovingState);
         // ResetAll runs after the switch so it acts on the freshly entered moving state.

@@ -13,7 +13,7 @@ public class RespawnPoint : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        if (1 << other.gameObject.layer == targetMask.value)
+        if (((1 << other.gameObject.layer) & targetMask.value) != 0)
         {
             if (other.TryGetComponent(out PlayerStateManager playerManager))
             {

@@ -214,7 +214,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void PadDeadZoneAndRespawnPointTakeOnlyTheExactPlayerLayerAndLavaOnlyLayer3()
+    public void PadDeadZoneAndRespawnPointTakeMasksHoldingThePlayerLayerAndLavaOnlyLayer3()
     {
         PlayerStateManager p = Level();
         Transform start = p.m_currentSpawnPoint;
@@ -226,15 +226,11 @@ public class LevelTests : GameTest
             Assert.Equal(x, p.transform.position.x);
             Assert.Same(start, p.m_currentSpawnPoint);
         }
-        void All()
-        {
-            Touch(-4, 6);
-            Touch(0, 14);
-            Touch(-4, 34);
-        }
 
         p.gameObject.layer = 0;
-        All();
+        Touch(-4, 6);
+        Touch(0, 14);
+        Touch(-4, 34);
         Touch(-4, 20);
 
         p.gameObject.layer = 3;
@@ -242,10 +238,49 @@ public class LevelTests : GameTest
         Find<Pad>("Pad").m_targetLayer = two;
         Host.SetField(Find<DeadZoneScript>("DeadZone"), "targetMask", two);
         Host.SetField(Find<RespawnPoint>("RespawnPoint"), "targetMask", two);
-        All();
-        Put(p, -4, 1, 20);
+        Put(p, -4, 1, 6);
         Run("wait 0.04");
-        Near(new Vector3(0, 1, 0), p.transform.position);
+        Assert.Equal(State.propulsed, Sub(p));
+        Put(p, 0, 1, 14);
+        Run("wait 0.04");
+        Assert.Equal("SpawnPoint", p.m_currentSpawnPoint.name);
+        Put(p, -4, 1, 34);
+        Run("wait 0.04");
+        Near(new Vector3(0, 1, 14), p.transform.position);
+    }
+
+    [Fact]
+    public void WithoutTheSceneManagerRAndTheDeadZoneSendTheSpawnlessPlayerAboveTheOrigin()
+    {
+        PlayerStateManager p = Level();
+        Find<SingletonSceneManager>("SingletonSceneManager").gameObject.SetActive(false);
+        p.m_currentSpawnPoint = null; // as Start leaves it in a scene without the manager
+        Put(p, 0, 1, 10, new Vector3(0, 0, 5));
+        Run("tap r");
+        Near(new Vector3(0, 2, 0), p.transform.position, 0.001f);
+        Assert.Equal(Vector3.zero, p.m_playerRigidbody.velocity);
+        Assert.Equal("0s", Find<TMPro.TextMeshProUGUI>("Timer").text);
+
+        Put(p, -4, 1, 34);
+        Run("wait 0.04");
+        Near(new Vector3(0, 2, 0), p.transform.position, 0.1f);
+    }
+
+    [Fact]
+    public void ALinkWithoutARigidbodyIsNotTakenAndLeavesTheChainFree()
+    {
+        PlayerStateManager p = Level();
+        GameObject loose = new GameObject("LooseLink");
+        loose.transform.position = new Vector3(0, 1, 10);
+        loose.AddComponent<BoxCollider>().isTrigger = true;
+        loose.AddComponent<CreepTrigger>().m_parent = Find<CreepCreator>("Chain");
+        Put(p, 0, 1, 10);
+        Run("wait 0.04");
+        Assert.True(Moving(p));
+        Assert.Null(p.m_lastCreep);
+
+        Put(p, 0, 1, 61.5f);
+        Walk(() => Climbing(p));
     }
 
     [Fact]
