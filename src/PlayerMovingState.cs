@@ -198,18 +198,17 @@ public class PlayerMovingState : PlayerBaseState
                 break;
             case PlayerMoveState.jumping:
                 Transform playerTransform = playerManager.transform;
-                Debug.DrawRay(playerTransform.position + Vector3.up * playerManager.m_yOffSetRaycast, playerTransform.right, Color.blue, player.m_wallCheckDistance);
-                Debug.DrawRay(playerTransform.position + Vector3.up * playerManager.m_yOffSetRaycast, -playerTransform.right, Color.green, player.m_wallCheckDistance);
+                Debug.DrawRay(playerTransform.position + Vector3.up * playerManager.m_yOffSetRaycast, playerTransform.right * player.m_wallCheckDistance, Color.blue);
+                Debug.DrawRay(playerTransform.position + Vector3.up * playerManager.m_yOffSetRaycast, -playerTransform.right * player.m_wallCheckDistance, Color.green);
                 wallLeft = Physics.Raycast(playerTransform.position + Vector3.up * playerManager.m_yOffSetRaycast, -playerTransform.right,
                     out leftWallHit, player.m_wallCheckDistance, playerManager.m_wallLayerMask);
                 wallRight = Physics.Raycast(playerTransform.position + Vector3.up * playerManager.m_yOffSetRaycast, playerTransform.right,
                     out rightWallHit, player.m_wallCheckDistance, playerManager.m_wallLayerMask);
 
-                // These casts overwrite the results of the pair above, so only the half-height
-                // rays decide the wall run.
-                wallLeft = Physics.Raycast(playerTransform.position + Vector3.up * playerManager.m_yOffSetRaycast / 2, -playerTransform.right,
+                // The half-height casts count where the pair above missed.
+                wallLeft = wallLeft || Physics.Raycast(playerTransform.position + Vector3.up * playerManager.m_yOffSetRaycast / 2, -playerTransform.right,
                     out leftWallHit, player.m_wallCheckDistance, playerManager.m_wallLayerMask);
-                wallRight = Physics.Raycast(playerTransform.position + Vector3.up * playerManager.m_yOffSetRaycast / 2, playerTransform.right,
+                wallRight = wallRight || Physics.Raycast(playerTransform.position + Vector3.up * playerManager.m_yOffSetRaycast / 2, playerTransform.right,
                     out rightWallHit, player.m_wallCheckDistance, playerManager.m_wallLayerMask);
 
                 if (wallLeft || wallRight)

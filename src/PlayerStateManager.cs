@@ -417,7 +417,7 @@ public class PlayerStateManager : MonoBehaviour
 
     public bool CheckIfOnGround()
     {
-        Debug.DrawRay(transform.position, Vector3.down, Color.red, m_groundCheckDistance);
+        Debug.DrawRay(transform.position, Vector3.down * m_groundCheckDistance, Color.red);
         return Physics.Raycast(transform.position, Vector3.down, m_groundCheckDistance, m_groundLayers);
     }
 

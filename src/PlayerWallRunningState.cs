@@ -207,8 +207,8 @@ public class PlayerWallRunningState : PlayerBaseState
         var v = playerTransform.position + Vector3.up * m_player.m_yOffSetRaycast;
 
         // visualisation du raycast droit et gauche
-        Debug.DrawRay(v, playerTransform.right, Color.blue, m_player.m_wallCheckDistance);
-        Debug.DrawRay(v, -playerTransform.right, Color.green, m_player.m_wallCheckDistance);
+        Debug.DrawRay(v, playerTransform.right * m_player.m_wallCheckDistance, Color.blue);
+        Debug.DrawRay(v, -playerTransform.right * m_player.m_wallCheckDistance, Color.green);
 
         // raycast left and right for creep detection
         m_wallLeft = Physics.Raycast(v, -playerTransform.right, out m_leftWallHit, m_player.m_wallCheckDistance, m_player.m_wallLayerMask);
@@ -219,8 +219,8 @@ public class PlayerWallRunningState : PlayerBaseState
         var v2 = playerTransform.position + Vector3.up * m_player.m_yOffSetRaycast / 2;
 
         // raycast left and right for creep detection
-        m_wallLeft = Physics.Raycast(v2, -playerTransform.right, out m_leftWallHit, m_player.m_wallCheckDistance, m_player.m_wallLayerMask);
-        m_wallRight = Physics.Raycast(v2, playerTransform.right, out m_rightWallHit, m_player.m_wallCheckDistance, m_player.m_wallLayerMask);
+        m_wallLeft = m_wallLeft || Physics.Raycast(v2, -playerTransform.right, out m_leftWallHit, m_player.m_wallCheckDistance, m_player.m_wallLayerMask);
+        m_wallRight = m_wallRight || Physics.Raycast(v2, playerTransform.right, out m_rightWallHit, m_player.m_wallCheckDistance, m_player.m_wallLayerMask);
 
 
         // if no wall is detected

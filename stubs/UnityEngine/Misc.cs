@@ -13,7 +13,7 @@ namespace UnityEngine
         public static void LogError(object message) => Host.Print("Error: " + message);
         public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception) => Host.Print("Exception: " + exception);
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 
     public static class Gizmos
