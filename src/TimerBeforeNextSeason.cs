@@ -25,13 +25,13 @@ public class TimerBeforeNextSeason : MonoBehaviour
     private void Update()
     {
         // On log ou stocke le temps avant la saison suivante, on se base sur le timer de l'ordi cliens
+        // Uses the local clock. After the target date has passed, the span becomes negative.
+        timeUntilTarget = targetDate - DateTime.Now;
         var day = timeUntilTarget.Days;
         var hour = timeUntilTarget.Hours;
         var minit = timeUntilTarget.Minutes;
         var seconds = timeUntilTarget.Seconds;
 
-        // Uses the local clock. After the target date has passed, the span becomes negative.
-        timeUntilTarget = targetDate - DateTime.Now;
         m_timeText.text = $"{day} jours, {hour} heures, {minit} minutes, {seconds} secondes";
     }
 }

@@ -12,8 +12,9 @@ public class route : MonoBehaviour
     /// </summary>
     private void OnDrawGizmos()
     {
-        for (float t = 0; t <= 1; t += 0.05f)
+        for (int i = 0; i <= 20; i++)
         {
+            float t = i * 0.05f;
             gizmosPositions = Mathf.Pow(1 - t, 3) * controlpoints[0].position +
                               3 * Mathf.Pow(1 - t, 2) * t * controlpoints[1].position +
                               3 * (1 - t) * Mathf.Pow(t, 2) * controlpoints[2].position +
