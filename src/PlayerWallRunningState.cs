@@ -20,7 +20,7 @@ public class PlayerWallRunningState : PlayerBaseState
     public Vector3 m_wallNormal;
 
 
-    private Vector3 m_lastWallNormal;
+    private Vector3 m_lastWallRunDirection;
 
     private float m_zRotSpeed = 10f;
     private float m_yRot; // variable utilisé en interne pour la rotation de la caméra
@@ -111,21 +111,20 @@ public class PlayerWallRunningState : PlayerBaseState
 
         // Crossing the wall normal with up gives a horizontal vector along the wall. When both
         // sides hit, the right wall wins. The sign depends on the side, so the check below keeps
-        // whichever of x or -x lies closer to orientation.forward.
-        var x = Vector3.Cross(m_wallRight ? m_rightWallHit.normal : m_leftWallHit.normal, playerTransform.up); // on fait un cross entre la direction du mur droit/gauche et la direction de l'axe y du joueur de qui donne la direction du wall run
+        // whichever of the two directions lies closer to orientation.forward.
+        var wallRunDirection = Vector3.Cross(m_wallRight ? m_rightWallHit.normal : m_leftWallHit.normal, playerTransform.up); // on fait un cross entre la direction du mur droit/gauche et la direction de l'axe y du joueur de qui donne la direction du wall run
 
         // check si la direction du wallrun ne va pas dans une direction opposé a l'autre // sa permet de garder une constance de direction du wall run
-        if ((playerManager.m_orientation.forward - x).magnitude > (playerManager.m_orientation.forward - -x).magnitude)
-            x = -x;
+        if ((playerManager.m_orientation.forward - wallRunDirection).magnitude > (playerManager.m_orientation.forward - -wallRunDirection).magnitude)
+            wallRunDirection = -wallRunDirection;
 
-        // Holds the run direction along the wall, not a normal. The jump vectors and the next
-        // frame's ExitWallRun reuse it.
-        m_lastWallNormal = x;
+        // The jump vectors and the next frame's ExitWallRun reuse it.
+        m_lastWallRunDirection = wallRunDirection;
 
         // Velocity is overwritten every frame, so with gravity off the player keeps the same
         // height. On a reverse run m_dirWallrun is negative and the player moves backwards, scaled
         // by m_reverseWallRunSpeed.
-        playerManager.m_playerRigidbody.velocity = m_dirWallrun * x * playerManager.m_wallRunSpeed;
+        playerManager.m_playerRigidbody.velocity = m_dirWallrun * wallRunDirection * playerManager.m_wallRunSpeed;
 
         // Roll target for the camera: +25 degrees against a right wall, -25 against a left one.
         float baseRotZ = m_wallRight ? 25 : -25; // the max axis y rotation the will make the cam turn once he hit a wall
@@ -134,7 +133,7 @@ public class PlayerWallRunningState : PlayerBaseState
         // target.
         m_baseRotZ = Mathf.Lerp(m_baseRotZ, baseRotZ, m_zRotSpeed * Time.deltaTime); // transition a partir de la valeur de l'axe Z de la caméra (entré dans le wallrun) jusqu'a la valeur maximum
 
-        Quaternion lookRotation = Quaternion.LookRotation(x); // on crée un Quaternion a partir de la direction du wallrun
+        Quaternion lookRotation = Quaternion.LookRotation(wallRunDirection); // on crée un Quaternion a partir de la direction du wallrun
         lookRotation.eulerAngles = new Vector3(lookRotation.eulerAngles.x, lookRotation.eulerAngles.y, m_baseRotZ); // on lui instancie la valeur l'axe Z en eulerAngles
 
         // On recup les rotation liez a la souris
@@ -157,7 +156,7 @@ public class PlayerWallRunningState : PlayerBaseState
 
         // The base rotation turns toward the run direction, and the mouse offset is applied on top
         // of it.
-        m_startCameraRotation = Quaternion.Lerp(m_startCameraRotation, Quaternion.LookRotation(x), playerManager.m_lerpChangeWallCameraSpeed * Time.deltaTime);
+        m_startCameraRotation = Quaternion.Lerp(m_startCameraRotation, Quaternion.LookRotation(wallRunDirection), playerManager.m_lerpChangeWallCameraSpeed * Time.deltaTime);
         m_player.m_playerCameraHandler.transform.rotation = Quaternion.Euler(cameraXrot, cameraYrot, m_baseRotZ);
 
         // jump mur et handeling de la direction en fonction de quel mur est en contacte
@@ -172,7 +171,7 @@ public class PlayerWallRunningState : PlayerBaseState
             // 4, the jump is -5 along right, plus 3 along the run direction (3.6 on a reverse run,
             // then negated by m_dirWallrun), plus 4 up.
             var wallJumpDirection = (playerManager.transform.right * m_player.m_wallNormalMultiplier * WallPush) // force horizontal du mur
-                                  + ((m_lastWallNormal * m_player.m_forwardForceMultiplier) * m_dirWallrun * reverseWallRun) // force horizontal du forward(dernier normal du wallrun)
+                                  + ((m_lastWallRunDirection * m_player.m_forwardForceMultiplier) * m_dirWallrun * reverseWallRun) // force horizontal du forward(dernier normal du wallrun)
                                   + (playerTransform.up * m_player.m_upForceMultiplier); // le vecteur direction du wall jump | (en faite c'est le vecteur qui permet de donner la direction du wall run du joueur + force)
 
             playerManager.JumpFromWall(wallJumpDirection);
@@ -185,7 +184,7 @@ public class PlayerWallRunningState : PlayerBaseState
             var WallPush = m_wallRight ? -1 : 1; // la force de push du mur, negative si c'est le mur de droite
             var reverseWallRun = playerManager.m_reverseWallRun ? 1.2f : 1; // normal wall run = 1 (ici il fait passé la valeur normal par la derniere normal du wallRun) // reverse wall run = 1.2f
             var wallJumpDirection = (playerManager.transform.right * m_player.m_wallNormalMultiplier * WallPush) // force horizontal du mur
-                                  + ((m_lastWallNormal * m_player.m_forwardForceMultiplier) * m_dirWallrun * reverseWallRun) // force horizontal du forward(dernier normal du wallrun)
+                                  + ((m_lastWallRunDirection * m_player.m_forwardForceMultiplier) * m_dirWallrun * reverseWallRun) // force horizontal du forward(dernier normal du wallrun)
                                   + (playerTransform.up * m_player.m_upForceMultiplier); // le vecteur direction du wall jump | (en faite c'est le vecteur qui permet de donner la direction du wall run du joueur + force)
 
             playerManager.JumpFromWall(wallJumpDirection);
@@ -204,32 +203,32 @@ public class PlayerWallRunningState : PlayerBaseState
     {
         // The rays start m_yOffSetRaycast above the player's pivot and reach m_wallCheckDistance
         // on each side, hitting only m_wallLayerMask.
-        var v = playerTransform.position + Vector3.up * m_player.m_yOffSetRaycast;
+        var rayOrigin = playerTransform.position + Vector3.up * m_player.m_yOffSetRaycast;
 
         // visualisation du raycast droit et gauche
-        Debug.DrawRay(v, playerTransform.right * m_player.m_wallCheckDistance, Color.blue);
-        Debug.DrawRay(v, -playerTransform.right * m_player.m_wallCheckDistance, Color.green);
+        Debug.DrawRay(rayOrigin, playerTransform.right * m_player.m_wallCheckDistance, Color.blue);
+        Debug.DrawRay(rayOrigin, -playerTransform.right * m_player.m_wallCheckDistance, Color.green);
 
         // raycast left and right for creep detection
-        m_wallLeft = Physics.Raycast(v, -playerTransform.right, out m_leftWallHit, m_player.m_wallCheckDistance, m_player.m_wallLayerMask);
-        m_wallRight = Physics.Raycast(v, playerTransform.right, out m_rightWallHit, m_player.m_wallCheckDistance, m_player.m_wallLayerMask);
+        m_wallLeft = Physics.Raycast(rayOrigin, -playerTransform.right, out m_leftWallHit, m_player.m_wallCheckDistance, m_player.m_wallLayerMask);
+        m_wallRight = Physics.Raycast(rayOrigin, playerTransform.right, out m_rightWallHit, m_player.m_wallCheckDistance, m_player.m_wallLayerMask);
 
 
         // a deuxieme check wall au cas ou sa touche pas ou sa touche a l'envers
-        var v2 = playerTransform.position + Vector3.up * m_player.m_yOffSetRaycast / 2;
+        var halfRayOrigin = playerTransform.position + Vector3.up * m_player.m_yOffSetRaycast / 2;
 
         // raycast left and right for creep detection
-        m_wallLeft = m_wallLeft || Physics.Raycast(v2, -playerTransform.right, out m_leftWallHit, m_player.m_wallCheckDistance, m_player.m_wallLayerMask);
-        m_wallRight = m_wallRight || Physics.Raycast(v2, playerTransform.right, out m_rightWallHit, m_player.m_wallCheckDistance, m_player.m_wallLayerMask);
+        m_wallLeft = m_wallLeft || Physics.Raycast(halfRayOrigin, -playerTransform.right, out m_leftWallHit, m_player.m_wallCheckDistance, m_player.m_wallLayerMask);
+        m_wallRight = m_wallRight || Physics.Raycast(halfRayOrigin, playerTransform.right, out m_rightWallHit, m_player.m_wallCheckDistance, m_player.m_wallLayerMask);
 
 
         // if no wall is detected
         if (!m_wallLeft && !m_wallRight)
         {
-            // m_lastWallNormal still holds the previous frame's direction here, because Update
+            // m_lastWallRunDirection still holds the previous frame's direction here, because Update
             // sets it only after CheckWalls returns. Example: a unit direction is handed over as a
             // vector of length 10, negated on a reverse run.
-            m_player.ExitWallRun(m_dirWallrun * m_lastWallNormal * 10, 1);
+            m_player.ExitWallRun(m_dirWallrun * m_lastWallRunDirection * 10, 1);
             return;
         }
 
