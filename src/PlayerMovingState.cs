@@ -48,7 +48,7 @@ public class PlayerMovingState : PlayerBaseState
 
     public Quaternion m_lastCameraHandlerRotation;
     public Quaternion m_startCameraHandlerRotation;
-    public Quaternion m_lastPlayerRotationd;
+    public Quaternion m_lastPlayerRotation;
 
     RaycastHit rightWallHit;
     RaycastHit leftWallHit;
@@ -124,7 +124,7 @@ public class PlayerMovingState : PlayerBaseState
         Quaternion lookOnPlayer = Quaternion.Euler(new Vector3(0, m_lastCameraHandlerRotation.eulerAngles.y, 0));
 
         player.m_orientation.transform.rotation = lookOnPlayer;
-        m_lastPlayerRotationd = player.m_orientation.transform.rotation;
+        m_lastPlayerRotation = player.m_orientation.transform.rotation;
     }
 
     public override void ExitState(PlayerStateManager playerManager)
@@ -153,7 +153,7 @@ public class PlayerMovingState : PlayerBaseState
         m_startCameraHandlerRotation = rotation;
         player.m_orientation.transform.rotation = rotation;
         player.transform.rotation = rotation;
-        m_lastPlayerRotationd = rotation;
+        m_lastPlayerRotation = rotation;
 
         m_xAddRot = 0;
     }
@@ -253,7 +253,7 @@ public class PlayerMovingState : PlayerBaseState
         float xRot = m_startCameraHandlerRotation.eulerAngles.x + m_xRot;
         // The base rotation eases toward the stored player rotation, but xRot above is read before
         // this blend.
-        m_startCameraHandlerRotation = Quaternion.Lerp(m_startCameraHandlerRotation, m_lastPlayerRotationd, playerManager.m_lerpChangeWallCameraSpeed * Time.deltaTime);
+        m_startCameraHandlerRotation = Quaternion.Lerp(m_startCameraHandlerRotation, m_lastPlayerRotation, playerManager.m_lerpChangeWallCameraSpeed * Time.deltaTime);
 
         player.m_playerCameraHandler.transform.rotation = Quaternion.Euler(xRot, m_lastCameraHandlerRotation.eulerAngles.y + m_yRot, m_baseRotZ);
 
@@ -366,11 +366,11 @@ public class PlayerMovingState : PlayerBaseState
     }
 
     // Function bind to input performed
-    void GetMoveInput(InputAction.CallbackContext count)
+    void GetMoveInput(InputAction.CallbackContext context)
     {
         // Drag is dropped while input is held so the applied force is not fought by ground drag.
         player.m_playerRigidbody.drag = 0f;
-        m_moveValue = count.ReadValue<Vector2>();
+        m_moveValue = context.ReadValue<Vector2>();
         // The first move input ever is reported to the manager once.
         if (!player.m_firstInput)
         {
@@ -380,7 +380,7 @@ public class PlayerMovingState : PlayerBaseState
     }
 
     // Function bind to input canceled
-    void StopGetMoveInput(InputAction.CallbackContext count)
+    void StopGetMoveInput(InputAction.CallbackContext context)
     {
         m_moveValue = Vector2.zero;
 
@@ -401,7 +401,7 @@ public class PlayerMovingState : PlayerBaseState
     /// Jumps only from the ground; async void so the 400 ms delay does not block, and a disabled
     /// state can still reset the flags when it ends.
     /// </summary>
-    async void Jump(InputAction.CallbackContext count)
+    async void Jump(InputAction.CallbackContext context)
     {
         if (m_curState == PlayerMoveState.grounded)
         {
@@ -428,7 +428,7 @@ public class PlayerMovingState : PlayerBaseState
     /// <summary>
     /// Releasing Space ends the long jump and resets its timer.
     /// </summary>
-    void StopJump(InputAction.CallbackContext count)
+    void StopJump(InputAction.CallbackContext context)
     {
         player.m_canLongJump = false;
         player.m_longJumpTime = 0f;
