@@ -89,12 +89,12 @@ public class Login : MonoBehaviour
 
     public void OnLogin()
     {
-        string usernameIsLowerCase = nameField.text;
-        string passwordLowerCase = passwordField.text;
+        string username = nameField.text;
+        string password = passwordField.text;
 
-        SetInfosForComputer(usernameIsLowerCase, passwordLowerCase);
+        SetInfosForComputer(username, password);
 
-        StartCoroutine(LoginRoutine(url, usernameIsLowerCase, passwordLowerCase));
+        StartCoroutine(LoginRoutine(url, username, password));
     }
 
     IEnumerator LoginRoutine(string url, string user, string password)

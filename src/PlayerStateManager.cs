@@ -233,9 +233,9 @@ public class PlayerStateManager : MonoBehaviour
         }
     }
 
-    void GameManager_OnPlayerGetNewSpawn(Transform _callback)
+    void GameManager_OnPlayerGetNewSpawn(Transform _spawnPoint)
     {
-        m_currentSpawnPoint = _callback;
+        m_currentSpawnPoint = _spawnPoint;
     }
     void GameManager_OnPlayerDeath()
     {

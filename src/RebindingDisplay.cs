@@ -37,11 +37,11 @@ public class RebindingDisplay : MonoBehaviour
         rebindingOperations = jumpAction.action.PerformInteractiveRebinding()
         .WithControlsExcluding("Mouse")
         .OnMatchWaitForAnother(0.1f)
-        .OnComplete(operation => RebingComplete())
+        .OnComplete(operation => RebindComplete())
         .Start();
     }
 
-    void RebingComplete()
+    void RebindComplete()
     {
         int bindingIndex = jumpAction.action.GetBindingIndexForControl(jumpAction.action.controls[0]);
 

@@ -101,7 +101,7 @@ public class TimerUI : MonoBehaviour
     {
         m_isLevelCompleted = true;
         // The score is submitted once, at the moment the level completes.
-        FSubmitScoreRoutine();
+        SubmitScore();
     }
 
     private void PlayerManager_onPlayerMove()
@@ -117,7 +117,7 @@ public class TimerUI : MonoBehaviour
         m_TextMeshProUGUI.text = m_currentTimer.ToString() + "s";
     }
 
-    private void FSubmitScoreRoutine()
+    private void SubmitScore()
     {
         // roundedTimer above 1 means at least 0.0002 s was counted. The untruncated m_currentTimer
         // is what gets sent.
