@@ -108,9 +108,6 @@ public class PLayerCreepState : PlayerBaseState
 
     public override void Update(PlayerStateManager playerManager)
     {
-        var e = Input.GetKey(KeyCode.E);
-        var a = Input.GetKey(KeyCode.A);
-
         float rotX = Input.GetAxisRaw("Mouse X") * Time.fixedDeltaTime * playerManager.m_sensX;
         float rotY = Input.GetAxisRaw("Mouse Y") * Time.fixedDeltaTime * playerManager.m_sensY;
 

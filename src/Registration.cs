@@ -154,10 +154,9 @@ public class Registration : MonoBehaviour
             {
 
                 Debug.Log("Form upload complete! " + www.downloadHandler.text);
-                string stringform = www.downloadHandler.text;
 
                 // Splite the text to verify id first false, or true second is the info text
-                string[] infoString = stringform.Split(';');
+                string[] infoString = www.downloadHandler.text.Split(';');
 
                 // The reply is expected as "code;message", e.g. "1;Account created" splits into
                 // ["1", "Account created"].
